@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using SolriVan.Attributes;
 using RoundTripApiWrapper;
-using SolriVan.ConnectionCreator;
 
 namespace UniversalTools.Models
 {

@@ -1,4 +1,3 @@
-using UltraMAN.Models.Analytics;
 
 namespace UniversalTools.Models
 {

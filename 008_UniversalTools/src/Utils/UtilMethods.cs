@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Ellevex.Common.Interfaces;
 using Ellevex.Common.Models;
-using Ellevex.Common.Models.KeyContent;
 using UniversalTools.Models.IndivdualConnection;
 using Shape = UniversalTools.Models.IndivdualConnection.Shape;
 
@@ -34,7 +32,7 @@ namespace UniversalTools.Utils
             return secondaries.OrderBy(x => GetDepthFromProfile(x.Profile)).ToList();
         }
 
-        public static List<Ellevex.Common.Models.Shape> GetSortedEllevexSecondaries(List<Ellevex.Common.Models.Shape> secondaries)
+        public static List<Ellevex.Common.Models.Shape> GetSortedEllevexSecondaries(this List<Ellevex.Common.Models.Shape> secondaries)
         {
             if (secondaries.Count < 2)
                 return secondaries;

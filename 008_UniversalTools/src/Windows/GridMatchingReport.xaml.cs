@@ -1,7 +1,5 @@
 namespace UniversalTools.Windows;
 
-using global::Ellevex.Common.DTO.Connection.SolriVan.ConnectionCreator;
-using global::Ellevex.Common.Models.Connection.SolriVan.ConnectionCreator;
 using global::UniversalTools.Models.Configuration;
 using System.Linq.Expressions;
 using System.Windows;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using UniversalTools.Extensions;
 using Ellevex.SPMath;
 using Urho;
 

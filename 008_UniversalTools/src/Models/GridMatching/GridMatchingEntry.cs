@@ -1,4 +1,3 @@
-using UltraMAN.Models;
 
 namespace UniversalTools.Models.GridMatching
 {

@@ -1,15 +1,11 @@
-using ConnectionCreatorApiWrapper;
 using RoundTripApiWrapper;
-using SolriVan.ConnectionCreator.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ellevex;
-using Ellevex.Clipper;
-using Ellevex.SPExtensions;
 using Ellevex.SPMath;
+using SPMath = Ellevex.SPMath;
 using Urho;
-using Urho.Actions;
 
 namespace UniversalTools.Models.GridMatching
 {
@@ -33,7 +29,7 @@ namespace UniversalTools.Models.GridMatching
 
             var connentToDrawings = new List<SPMath.Vector3D>();
 
-            foreach (var connection in _solriVanProj.Connections[SelectedIndex].Buildings)
+            foreach (var connection in _solriVanProj.Buildings[SelectedIndex].Connections)
             {
                 // Axes are remapped so the model's Y becomes up and its Z becomes depth with the
                 // sign flipped, then rotated half a turn about Z. The result is scaled from inches
@@ -54,7 +50,7 @@ namespace UniversalTools.Models.GridMatching
 
             #endregion get extremities
 
-            foreach (var connection in _solriVanProj.Connections[SelectedIndex].Buildings)
+            foreach (var connection in _solriVanProj.Buildings[SelectedIndex].Connections)
             {
                 // Repeats the conversion above, then adds the building offset so disks line up
                 // with the drawn members.

@@ -4,17 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using Urho;
-using SolriVan.Math;
 using Urho.Gui;
-using Urho.IO;
-using Urho.Resources;
-using Urho.Shapes;
 using NaturalSort.Extension;
 using System.Windows.Forms;
-using UniversalSolriVanExporter.ViewModels;
-using UniversalSolriVanExporter.Models;
-using SolriVan.Attributes;
-using UniversalSolriVanExporter.AncillaryClasses;
 
 namespace UniversalTools.Models.GridMatching
 {

@@ -1,22 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Numerics;
-using Ellevex.Backboning.Implementations;
 using Ellevex.Common.Models;
 using Ellevex.SPMath;
 using Newtonsoft.Json;
 using NaturalSort.Extension;
-using SolriVan.Common;
 using Ellevex.SPMath.Extensions;
-using Ellevex.Common.Extensions;
-using Ellevex.Common.ExtensionMethods;
-using Member = SolriVanAPIWrapper.Models.Member;
-using Building = SolriVanAPIWrapper.Models.Building;
-using SolriVanAPIWrapper;
 using Newtonsoft.Json.Linq;
-using Ellevex.Backboning;
-using UniversalTools.Enums.Message;
-using Ellevex.Common.Messages;
 
 namespace UniversalTools.Models.GridMatching
 {

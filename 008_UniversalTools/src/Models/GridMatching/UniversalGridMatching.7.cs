@@ -1,7 +1,5 @@
-using Ellevex.Common.Logging;
 using Urho;
 using Urho.Gui;
-using Urho.Resources;
 
 namespace UniversalTools.Models.GridMatching
 {

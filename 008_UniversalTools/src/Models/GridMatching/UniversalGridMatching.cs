@@ -1,6 +1,5 @@
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
-using SolriVan.CC.Common.Models;
 using Ellevex.Common.IO;
 using Ellevex.SPMath;
 using EllevexApiWrapper;
@@ -220,7 +219,7 @@ namespace UniversalTools.Models.GridMatching
             _preformTempTask += UpdateInit;
             Task.Run(async () =>
             {
-                EllevexApiManager manager = new EllevexApiManager(UriContainer.PROD_EllevexApiPass, EllevexApiEnvironment.Production);
+                EllevexApiManager manager = new EllevexApiManager(UriContainer.PROD_EllevexApiPass, EllevexApiEnvironment.Prod);
                 // SelectedIndex must be a valid index into the project's buildings, and its ID
                 // must parse as an int.
                 string id = _solriVanProj.Buildings[SelectedIndex].ID;
@@ -270,7 +269,7 @@ namespace UniversalTools.Models.GridMatching
             _engPortalBuilding.TranslateBuilding(new Ellevex.SPMath.Vector3D(_extraBuildingTranslation.X, _extraBuildingTranslation.Y, _extraBuildingTranslation.Z));
             // Draw Grid Lines.
             _cameraNode.Position = new Vector3(minX, 1, minZ-2);
-            var gridNodes = DrawGridLines(_detailingBuilding.GridLines, minX, maxX, minZ, maxZ);
+            DrawGridLines(_detailingBuilding.GridLines, minX, maxX, minZ, maxZ);
             // Draw Detailing Building.
             _detailingMemberNodes = DrawMembers(_detailingBuilding.Beams, _green, Color.Green);
             _detailingMemberNodes.AddRange(DrawMembers(_detailingBuilding.Columns, _green, Color.Green));

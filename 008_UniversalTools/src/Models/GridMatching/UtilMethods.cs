@@ -1,5 +1,4 @@
 using System;
-using UltraMAN.Models;
 
 namespace UniversalTools.Models.GridMatching
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using SolriVan.Object.AbstractBase.Shapes;
 
 namespace UniversalTools.Models.IndivdualConnection
 {

@@ -1,10 +1,5 @@
 using RoundTripApiWrapper;
 using RoundTripApiWrapper.Models;
-using SolriVan.ConnectionCreatorApiWrapper.DataModels.ConnectionPluginData.ParameterData;
-using SolriVan.ConnectionCreatorApiWrapper.DataModels.ParameterData;
-using SolriVan.ConnectionCreatorApiWrapper.Models.SolriVanDataWrapper;
-using SolriVan.ConnectionCreatorApiWrapper.Models.SolriVanDataWrapper.DataAccess;
-using SolriVan.Models;
 using System;
 using System.IO;
 using System.Linq;

@@ -11,7 +11,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using UniversalTools.UserControlls;
-using SolriVan.ConnectionCreator.Common;
 
 namespace UniversalTools.Views.SendToSolriVan {
     /// <summary>
