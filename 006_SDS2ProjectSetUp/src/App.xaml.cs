@@ -17,7 +17,7 @@ namespace SDS2ProjectSetUp
 
                 try
                 {
-                    var env = EllevexApiEnvironment.prod;
+                    var env = EllevexApiEnvironment.Prod;
 
                     // Each argument is name?value or name!value, e.g. "-dataFolder?C:\Data" splits
                     // into "-dataFolder" and "C:\Data". A value holding '?' or '!' is cut at that

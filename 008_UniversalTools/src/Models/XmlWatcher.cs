@@ -16,15 +16,11 @@ namespace UniversalTools.Models
             private XmlWatcher(string xmlFilePath)
             {
                 _watcher = new FileSystemWatcher();
-                // Normalises slashes so that both separators split into directory and file name,
-                // for example "C:/a/b.xml" becomes directory "C:\a" with filter "b.xml".
-                xmlFilePath = xmlFilePath.Replace('/', '\\');
-                var path = xmlFilePath.Split(new string[] { "\\" }, System.StringSplitOptions.RemoveEmptyEntries);
-                // A path with no directory part leaves an empty sequence, and Aggregate then
-                // throws.
-                var directory = path.Take(path.Length - 1).Aggregate((x, y) => x + @"\" + y);
-                _watcher.Path = directory;
-                _watcher.Filter = path[path.Length - 1];
+                // Either separator may be used, for example "C:/a/b.xml" gives directory "C:\a"
+                // with filter "b.xml" on Windows.
+                var fullPath = Path.GetFullPath(xmlFilePath.Replace('\\', Path.DirectorySeparatorChar));
+                _watcher.Path = Path.GetDirectoryName(fullPath);
+                _watcher.Filter = Path.GetFileName(fullPath);
                 _watcher.NotifyFilter = NotifyFilters.LastWrite;
                 _watcher.Changed += new FileSystemEventHandler(OnChanged);
                 _watcher.EnableRaisingEvents = true;

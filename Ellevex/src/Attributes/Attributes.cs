@@ -12,14 +12,6 @@ namespace Ellevex.Attributes
         BoltGrade
     }
 
-    public static class MatchableCategoryExtensions
-    {
-        /// <summary>
-        /// The text that the shapes library and the data storages group values by.
-        /// </summary>
-        public static string ToStringValue(this MatchableCategory category) => category.ToString();
-    }
-
     /// <summary>
     /// Shows the property on the UI under Text.
     /// </summary>
@@ -74,4 +66,15 @@ namespace Ellevex.Attributes
             Category = category;
         }
     }
+}
+
+/// <summary>
+/// In the global namespace, as callers use ToStringValue without importing Ellevex.Attributes.
+/// </summary>
+public static class MatchableCategoryExtensions
+{
+    /// <summary>
+    /// The text that the shapes library and the data storages group values by.
+    /// </summary>
+    public static string ToStringValue(this Ellevex.Attributes.MatchableCategory category) => category.ToString();
 }
