@@ -34,6 +34,8 @@ namespace SDS2ProjectSetUp
                         AddItem(tuple.Key, item);
                     }
                 }
+                // Assigning a copy makes the setter sort each list.
+                Data = new Dictionary<string, List<(Ellevex.Attributes.MatchableCategory, string)>>(Data);
 
                 // Set only after every entry is copied. If reading fails, IsReady stays unset and
                 // GetInstance caches no instance.
