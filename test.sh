@@ -25,7 +25,7 @@ done
 
 runner=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net452/xunit.console.exe
 results=$(mktemp)
-mono "$runner" tests/bin/Release/net48/Tests.dll -noshadow -nologo -xml "$results"
+mono "$runner" tests/bin/Release/net48/Tests.exe -noshadow -nologo -xml "$results"
 rc=$?
 kill "$server"
 rm -rf "$data"

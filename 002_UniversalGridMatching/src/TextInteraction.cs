@@ -1,23 +1,14 @@
 using System;
 using Microsoft.VisualBasic;
-using SatelliteSessionSpace;
-using SolriVanConnections;
-using SolriVanConnections.ConnectionTools;
 using System.Runtime.Remoting.Messaging;
 using UniversalTools.Utils;
 using System.IO;
-using UniversalTools.Forms;
 using System.Windows;
-using Etabs.Common.Models;
 using System.Collections.Generic;
 using Ellevex.Common.Models;
 using UniversalTools.Models;
-using UniversalTools.Constants;
 using System.Windows.Controls;
 using UniversalTools.Models.GridMatching;
-using UniversalTools.ConnectionMethods;
-using UniversalTools.Models.TextInteraction;
-using UniversalTools.Utils.ConnectionMethods;
 using Newtonsoft.Json;
 
 namespace UniversalGridMatching

@@ -15,6 +15,7 @@ using Ellevex.Common.Models;
 using Ellevex.CommonUI.Converters;
 using Ellevex.CommonUI.Controls;
 using Ellevex.CommonUI.Models;
+using UniversalTools.Converters;
 
 namespace Ellevex.CommonUI
 {
