@@ -12,7 +12,6 @@ namespace Ellevex
 {
     public class LineEquation
     {
-        public Vector3D Point { get; set; }
         public Vector3D Direction { get; set; }
     }
 
@@ -50,7 +49,7 @@ namespace Ellevex
             ShapeType = member.ShapeType;
             StrongAxisDirection = member.StrongAxisDirection;
             var direction = (EndPoint - StartPoint).Normalize();
-            LineEquation = new LineEquation { Point = StartPoint, Direction = direction };
+            LineEquation = new LineEquation { Direction = direction };
             SlopeFromConnection = Math.Asin(Math.Max(-1, Math.Min(1, direction.Y)));
             SkewFromConnection = Math.Atan2(-direction.Z, direction.X);
             var planeNormal = direction.Cross(Up);
