@@ -28,7 +28,7 @@ namespace UniversalTools.Models.GridMatching
     {
         private void ApplyConnections(ReleasedEventArgs args)
         {
-            _interaction.ApplyConnections(_schedualHandler, 0);
+            _interaction.ApplyConnections(_schedualHandler, SelectedIndex);
         }
 
         /// <summary>

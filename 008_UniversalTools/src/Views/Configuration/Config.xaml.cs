@@ -16,14 +16,15 @@ namespace UniversalTools.Views.Configuration
 {
     /// <summary>
     /// The [DisplayOnUI] values of the schedule, a group per nested group, as the first connection
-    /// holds them; Configure writes them to every connection and hands on to the host.
+    /// holds them; Configure reads the project file again, writes the values the user changed to every
+    /// connection and hands on to the host.
     /// </summary>
     public partial class Config : UserControl, INotifyPropertyChanged
     {
         private readonly SchdualHandler _handler;
-        private readonly SolriVanProject _project;
+        private readonly string _xmlPath;
         private readonly ConfigurationInteraction _interaction;
-        private readonly Dictionary<ConfigItem, List<PropertyInfo>> _paths = new Dictionary<ConfigItem, List<PropertyInfo>>();
+        private readonly Dictionary<ConfigItem, (List<PropertyInfo> Path, object Shown)> _paths = new Dictionary<ConfigItem, (List<PropertyInfo> Path, object Shown)>();
         private string _progressText;
 
         public List<ConfigureGroup> Groups { get; } = new List<ConfigureGroup>();
@@ -43,8 +44,8 @@ namespace UniversalTools.Views.Configuration
         {
             _interaction = interaction;
             _handler = new SchdualHandler(schedNumber, FilePaths.GetInstance(modelFolder).AppDataFilePath);
-            _project = _handler.ParseSched(xmlPath);
-            var template = _project.Buildings.SelectMany(b => b.Connections).FirstOrDefault(c => c.ScheduleData != null)?.ScheduleData;
+            _xmlPath = xmlPath;
+            var template = _handler.ParseSched(xmlPath).Buildings.SelectMany(b => b.Connections).FirstOrDefault(c => c.ScheduleData != null)?.ScheduleData;
             if (template != null)
                 AddGroup("General", template, new List<PropertyInfo>(), dataStorage);
             InitializeComponent();
@@ -66,25 +67,27 @@ namespace UniversalTools.Views.Configuration
                 {
                     var item = new ConfigItem(display.Text, value, prop.GetCustomAttribute<Matchable>()?.Category ?? MatchableCategory.None, dataStorage);
                     group.Items.Add(item);
-                    _paths.Add(item, propPath);
+                    _paths.Add(item, (propPath, value));
                 }
             }
         }
 
         private void ConfigureBtn_Click(object sender, RoutedEventArgs e)
         {
-            foreach (var connection in _project.Buildings.SelectMany(b => b.Connections).Where(c => c.ScheduleData != null))
+            var changed = _paths.Select(p => (p.Value.Path, p.Value.Shown, Value: Convert.ChangeType(p.Key.Value, p.Value.Path.Last().PropertyType, CultureInfo.InvariantCulture)))
+                .Where(p => !Equals(p.Value, p.Shown)).ToList();
+            var project = _handler.ParseSched(_xmlPath);
+            foreach (var connection in project.Buildings.SelectMany(b => b.Connections).Where(c => c.ScheduleData != null))
             {
-                foreach (var pair in _paths)
+                foreach (var pair in changed)
                 {
                     object owner = connection.ScheduleData;
-                    foreach (var prop in pair.Value.Take(pair.Value.Count - 1))
+                    foreach (var prop in pair.Path.Take(pair.Path.Count - 1))
                         owner = prop.GetValue(owner);
-                    var target = pair.Value.Last();
-                    target.SetValue(owner, Convert.ChangeType(pair.Key.Value, target.PropertyType, CultureInfo.InvariantCulture));
+                    pair.Path.Last().SetValue(owner, pair.Value);
                 }
             }
-            _handler.WriteToDisk(_project);
+            _handler.WriteToDisk(project);
             _interaction.UpdateConnections(text => Dispatcher.Invoke(() => ProgressText = text));
         }
 
