@@ -136,8 +136,8 @@ namespace ConnectionShim
                     OrientWelds = true
                 });
 
-                //Find lowest beam, because we are snapping the Y coordinat by the depth for SDS2
-                var lowestSdsBeam = sds2Beams.OrderByDescending(x => x.beam.StartPoint.Y).ToList()[0];
+                //Find lowest beam, because we are snapping the Y coordinat by the depth for SDS2 (Z is up in SDS2)
+                var lowestSdsBeam = sds2Beams.OrderBy(x => x.beam.StartPoint.Z).ToList()[0];
                 var id = lowestSdsBeam.id;
                 var lowestBeam = lowestSdsBeam.beam;
                 var uBeam = prelimBeams.First(x => x.id == id).beam;

@@ -145,6 +145,7 @@ namespace Ellevex.CommonUI
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                MessageBox.Show($"An exception has occored, please contact SolriVan Systems with the following message: {e.Message}", "SolriVan Systems Inc.");
             }
         }
 
@@ -458,15 +459,14 @@ namespace Ellevex.CommonUI
 
             DataTemplate dataTemplate = new DataTemplate();
             dataTemplate.DataType = p.GetType();
-            FrameworkElementFactory dataGrid = new FrameworkElementFactory(typeof(Grid));
-            dataGrid.AppendChild(new FrameworkElementFactory(typeof(RowDefinition)));
+            // A vertical stack, since a template's Grid cannot take row definitions as children.
+            FrameworkElementFactory dataGrid = new FrameworkElementFactory(typeof(StackPanel));
 
             int gridRows = 0;
-            // With a header, the Order label takes row 0 of the item grid and the input goes to
-            // row 1. Without one, the input is in row 0.
+            // With a header, the Order label sits above the input. Without one, the input is
+            // alone.
             if (includeHeader)
             {
-                dataGrid.AppendChild(new FrameworkElementFactory(typeof(RowDefinition)));
                 FrameworkElementFactory itemOrderLabel = new FrameworkElementFactory(typeof(Label));
                 // Order and Data are resolved on each item of the bound collection.
                 itemOrderLabel.SetBinding(Label.ContentProperty, new Binding("Order"));

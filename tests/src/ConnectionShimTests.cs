@@ -61,6 +61,15 @@ namespace Tests
             var deeper = Create(Incoming(json => json.Replace("\"Depth\": 12.2", "\"Depth\": 20.0")));
             Assert.Equal(120 + 20.0 / 2, (double)deeper["Connection"]["Location"]["Y"], 6);
             Assert.NotEqual(output["Connection"]["Parts"][0]["Points"].ToString(), deeper["Connection"]["Parts"][0]["Points"].ToString());
+
+            // With the second beam set 10 lower, its depth (16) sets the rise.
+            var lower = Create(Incoming(json =>
+            {
+                var input = JObject.Parse(json);
+                input["Secondaries"][1]["Shape"]["StartPoint"]["Z"] = input["Secondaries"][1]["Shape"]["EndPoint"]["Z"] = 110;
+                return input.ToString();
+            }));
+            Assert.Equal(120 + 16.0 / 2, (double)lower["Connection"]["Location"]["Y"], 6);
         }
 
         [Fact]

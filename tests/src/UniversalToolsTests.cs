@@ -57,11 +57,23 @@ namespace Tests
         public void UpdateIsAppliedChangesOnlyThatConnection()
         {
             var xmlPath = TestData.NewProject();
-            Assert.Equal(UpdateResult.Success, new MetaDataUpdater(xmlPath, "1001", TestData.AppData).UpdateIsApplied(false, "C1_1"));
+            var updater = new MetaDataUpdater(xmlPath, "1001", TestData.AppData);
+            // A failed update of C1_2 leaves nothing behind for the next one.
+            Assert.Equal(UpdateResult.Error, updater.UpdateSecondaries(new List<Shape>(), "C1_2"));
+            Assert.Equal(UpdateResult.Success, updater.UpdateIsApplied(false, "C1_1"));
             var project = Read(xmlPath);
             Assert.False(Connection(project, "C1_1").MetaData.IsApplied);
             Assert.Equal("T-1", Connection(project, "C1_1").MetaData.ThirdPartyConnectionID);
             Assert.Equal(UpdateResult.Error, new MetaDataUpdater(xmlPath, "1001", TestData.AppData).UpdateIsApplied(true, "NOPE"));
+
+            // A batch that could not read the project leaves later single updates saving.
+            updater = new MetaDataUpdater(xmlPath, "1001", TestData.AppData);
+            var content = File.ReadAllText(xmlPath);
+            File.Delete(xmlPath);
+            Assert.Equal(UpdateResult.Error, updater.UpdateMetaData(null, null, true, "T-9", "C1_1", null));
+            File.WriteAllText(xmlPath, content);
+            Assert.Equal(UpdateResult.Success, updater.UpdateIsApplied(true, "C1_1"));
+            Assert.True(Connection(Read(xmlPath), "C1_1").MetaData.IsApplied);
         }
 
         [Fact]
@@ -93,6 +105,10 @@ namespace Tests
 
             File.WriteAllText(xmlPath, File.ReadAllText(xmlPath).Replace("P-100", "P-200"));
             Assert.True(SpinWait.SpinUntil(() => handler.SolriVanProject.MetaData.ProjectNumber == "P-200", 5000));
+            Thread.Sleep(500);
+            // Once the outside change is read, edits in memory are kept.
+            handler.SolriVanProject.MetaData.ProjectNumber = "KEPT";
+            Assert.Equal("KEPT", handler.SolriVanProject.MetaData.ProjectNumber);
 
             handler.StartTransAction();
             handler.SolriVanProject.MetaData.ProjectNumber = "EDITED";

@@ -101,10 +101,10 @@ namespace RoundTripApiWrapper
             // carrying a JSON body with a Message.
             if (statusCode != System.Net.HttpStatusCode.OK)
             {
-                // If the error body is empty or not JSON, data can be null or deserialization can
-                // throw.
-                var data = JsonConvert.DeserializeObject<RoundTripErrorMessage>(json);
-                return new RoundTripResult() { Success = false, StatusCode = StatusCodes.Exception, StatusMessage = data.Message };
+                // An empty or non-JSON error body leaves the status as the message.
+                RoundTripErrorMessage data = null;
+                try { data = JsonConvert.DeserializeObject<RoundTripErrorMessage>(json); } catch (JsonException) { }
+                return new RoundTripResult() { Success = false, StatusCode = StatusCodes.Exception, StatusMessage = data?.Message ?? statusCode.ToString() };
             }
             // A 200 may still describe a failed comparison; callers must check Success and
             // StatusCode in the returned result.
@@ -184,11 +184,12 @@ namespace RoundTripApiWrapper
                 }
             }
             // Any non-200 status fails the upload; message then comes from the server's JSON error
-            // body.
+            // body, or is the status when the body holds none.
             if (statusCode != System.Net.HttpStatusCode.OK)
             {
-                var data = JsonConvert.DeserializeObject<RoundTripErrorMessage>(output);
-                message = data.Message;
+                RoundTripErrorMessage data = null;
+                try { data = JsonConvert.DeserializeObject<RoundTripErrorMessage>(output); } catch (JsonException) { }
+                message = data?.Message ?? statusCode.ToString();
                 return false;
             }
             // On success message stays null.
@@ -244,8 +245,9 @@ namespace RoundTripApiWrapper
             }
             if (statusCode != System.Net.HttpStatusCode.OK)
             {
-                var data = JsonConvert.DeserializeObject<RoundTripErrorMessage>(output);
-                message = data.Message;
+                RoundTripErrorMessage data = null;
+                try { data = JsonConvert.DeserializeObject<RoundTripErrorMessage>(output); } catch (JsonException) { }
+                message = data?.Message ?? statusCode.ToString();
                 return null;
             }
             // The raw response body is returned as the XML text without parsing.
@@ -301,8 +303,9 @@ namespace RoundTripApiWrapper
             }
             if (statusCode != System.Net.HttpStatusCode.OK)
             {
-                var data = JsonConvert.DeserializeObject<RoundTripErrorMessage>(output);
-                message = data.Message;
+                RoundTripErrorMessage data = null;
+                try { data = JsonConvert.DeserializeObject<RoundTripErrorMessage>(output); } catch (JsonException) { }
+                message = data?.Message ?? statusCode.ToString();
                 // false always comes with the server's message; true always leaves message null.
                 return false;
             }

@@ -23,6 +23,7 @@ namespace UniversalTools.Models
                     if (!_isInTransaction && _hasPendingUpdates || _solriVanProject == null)
                     {
                         _solriVanProject = _scheduleHandler.ParseSched(_xmlFilePath);
+                        _hasPendingUpdates = false;
                     }
                     return _solriVanProject;
                 }

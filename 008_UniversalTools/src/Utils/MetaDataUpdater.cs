@@ -46,6 +46,7 @@ namespace UniversalTools.Utils
 
             catch
             {
+                _isBatchUpdate = false;
                 updateResult.Add(UpdateResult.Error);
             }
 
@@ -64,9 +65,10 @@ namespace UniversalTools.Utils
         {
             try
             {
-                // Reuses the connection already found by a batch. When no connection matches, the
-                // member access below fails at run time and the call returns Error.
-                if (_connection == null)
+                // Reuses the connection already found by a batch; a single update looks it up
+                // again. When no connection matches, the member access below fails at run time and
+                // the call returns Error.
+                if (_connection == null || !_isBatchUpdate)
                 {
                     _connection = GetConnection(connectionId, buildingIndex);
                 }
@@ -85,7 +87,7 @@ namespace UniversalTools.Utils
         {
             try
             {
-                if (_connection == null)
+                if (_connection == null || !_isBatchUpdate)
                 {
                     _connection = GetConnection(connectionId, buildingIndex);
                 }
@@ -116,7 +118,7 @@ namespace UniversalTools.Utils
         {
             try
             {
-                if (_connection == null)
+                if (_connection == null || !_isBatchUpdate)
                 {
                     _connection = GetConnection(connectionId, buildingIndex);
                 }
@@ -136,7 +138,7 @@ namespace UniversalTools.Utils
         {
             try
             {
-                if (_connection == null)
+                if (_connection == null || !_isBatchUpdate)
                 {
                     _connection = GetConnection(connectionId, buildingIndex);
                 }
@@ -156,7 +158,7 @@ namespace UniversalTools.Utils
         {
             try
             {
-                if (_connection == null)
+                if (_connection == null || !_isBatchUpdate)
                 {
                     _connection = GetConnection(connectionId, buildingIndex);
                 }

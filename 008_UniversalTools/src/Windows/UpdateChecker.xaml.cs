@@ -47,6 +47,7 @@ public partial class UpdateChecker : Window, INotifyPropertyChanged
             MessageBox.Show("An internet connection is required to use the SolriVan Custom Component. Please contact your IT department to allow connections to SolriVan.com and all subdomains of SolriVan.com.", "SolriVan Message");
             UpdatedSucceeded = false;
             this.Close();
+            return;
         }
 
         if (ellevexApiEnvironment == EllevexApiWrapper.EllevexApiEnvironment.Prod)
@@ -72,7 +73,8 @@ public partial class UpdateChecker : Window, INotifyPropertyChanged
         var assemblyFilePath = $"{_filePaths.Assemblies}{schedVersion}.dll";
         if (!System.IO.File.Exists(assemblyFilePath))
         {
-            var assembly = await _ellevexApiManager.GetAssemblyByIdAsync(Convert.ToInt32(schedVersion));
+            // A project file without a schedule set id has no assembly to fetch.
+            var assembly = int.TryParse(schedVersion, out var schedId) ? await _ellevexApiManager.GetAssemblyByIdAsync(schedId) : null;
             if (assembly == null)
             {
                 UpdatedSucceeded = false;

@@ -223,8 +223,9 @@ namespace UniversalTools.Models.GridMatching
             var rP = detailing2.Position - detailing1.Position;
             // The rotation angle comes from the vector between the two engineering picks and the
             // vector between the two detailing picks, so picks must be made in matching order. If
-            // both picks in a pair are the same node, the vector is zero.
-            _translationAngle = new Vector3D(r.X, r.Y, r.Z).AngleBetweenVectors(new Vector3D(rP.X, rP.Y, rP.Z));
+            // both picks in a pair are the same node, the vector is zero. Its sign follows the turn
+            // from r onto rP, so that the negated angle below turns r onto rP either way round.
+            _translationAngle = Vector3D.AngleBetweenVectorsWithSign(new Vector3D(r.X, r.Y, r.Z), new Vector3D(rP.X, rP.Y, rP.Z), new Vector3D(0, -1, 0));
             // Original materials are restored only after all four picks, so every picked node
             // stays gold until the selection is complete.
             p1.SetMaterial(endPortalData1OldMat);

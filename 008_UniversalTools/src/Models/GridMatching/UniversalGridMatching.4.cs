@@ -90,8 +90,10 @@ namespace UniversalTools.Models.GridMatching
         private void ZoomToSingle(ReleasedEventArgs args)
         {
             // The post-increment zooms to the current entry and advances the index, and the modulo
-            // below wraps it so repeated clicks cycle through the list.
-            var tempIndex = _mismatchedIndex++;
+            // wraps it so repeated clicks cycle through the list, also after a shift shortened it.
+            if (MismatchedIntersections.Count == 0)
+                return;
+            var tempIndex = _mismatchedIndex++ % MismatchedIntersections.Count;
             // Places the camera one unit back along Z from the point, so LookAt faces it.
             _cameraNode.Position = MismatchedIntersections[tempIndex].Node.Position - new Vector3(0,0,1);
             _cameraNode.LookAt(MismatchedIntersections[tempIndex].Node.Position, Vector3.Up, TransformSpace.World);

@@ -173,10 +173,13 @@ namespace UniversalTools.Models.GridMatching
                     tempMat.SetTechnique(0, CoreAssets.Techniques.NoTextureUnlitVCol);
                     tempCG.SetMaterial(tempMat);
 
-                    // The grid line is extended 1000 units both ways from Point1. X and Z are then
-                    // each clamped separately to the boundary rectangle.
+                    // The grid line is extended 1000 units both ways from Point1. Each end is then
+                    // slid back along the line onto the boundary rectangle.
                     var item1 = item.Point1 - item.Direction * 1000;
                     var item2 = item.Point1 + item.Direction * 1000;
+                    // A line parallel to an axis keeps its other coordinate.
+                    float zPerX = item.Direction.X == 0 ? 0 : (float)(item.Direction.Z / item.Direction.X);
+                    float xPerZ = item.Direction.Z == 0 ? 0 : (float)(item.Direction.X / item.Direction.Z);
 
                     float tempItem1X = (float)item1.X;
                     float tempItem2X = (float)item2.X;
@@ -185,35 +188,43 @@ namespace UniversalTools.Models.GridMatching
 
                     if (tempItem1X < minX)
                     {
+                        tempItem1Z += (minX - tempItem1X) * zPerX;
                         tempItem1X = minX;
                     }
                     if (tempItem1X > maxX)
                     {
+                        tempItem1Z += (maxX - tempItem1X) * zPerX;
                         tempItem1X = maxX;
                     }
                     if (tempItem2X < minX)
                     {
+                        tempItem2Z += (minX - tempItem2X) * zPerX;
                         tempItem2X = minX;
                     }
                     if (tempItem2X > maxX)
                     {
+                        tempItem2Z += (maxX - tempItem2X) * zPerX;
                         tempItem2X = maxX;
                     }
 
                     if (tempItem1Z < minY)
                     {
+                        tempItem1X += (minY - tempItem1Z) * xPerZ;
                         tempItem1Z = minY;
                     }
                     if (tempItem1Z > maxY)
                     {
+                        tempItem1X += (maxY - tempItem1Z) * xPerZ;
                         tempItem1Z = maxY;
                     }
                     if (tempItem2Z < minY)
                     {
+                        tempItem2X += (minY - tempItem2Z) * xPerZ;
                         tempItem2Z = minY;
                     }
                     if (tempItem2Z > maxY)
                     {
+                        tempItem2X += (maxY - tempItem2Z) * xPerZ;
                         tempItem2Z = maxY;
                     }
 

@@ -39,6 +39,11 @@ namespace UniversalTools.Models.GridMatching
         private String _xmlFilePath, _appDataFolder;
         private bool _hasInit, _isReadyToInit;
         /// <summary>
+        /// Counts the fetches; only the latest may hand its building on, under _loadLock.
+        /// </summary>
+        private int _loadCount;
+        private readonly object _loadLock = new object();
+        /// <summary>
         /// 0.1524 m is 6 inches; a detailing member end within this distance of an engineering node
         /// counts as the same point when hiding engineering members.
         /// </summary>
@@ -210,12 +215,21 @@ namespace UniversalTools.Models.GridMatching
 
         /// <summary>
         /// The fetch runs on a worker thread. _isReadyToInit is set only after _engPortalBuilding
-        /// is assigned, and only then does UpdateInit pick it up on the update loop. A failed
-        /// request exits the process.
+        /// is assigned, and only then does UpdateInit pick it up on the update loop. A fetch that a
+        /// later selection replaced hands nothing on. A failed request exits the process.
         /// </summary>
         private void WaitForLoad()
         {
-            _isReadyToInit = false;
+            // Init calls this before CreateDropDownItems has read the project; setting
+            // SelectedIndex there starts the first fetch.
+            if (_solriVanProj == null)
+                return;
+            int load;
+            lock (_loadLock)
+            {
+                _isReadyToInit = false;
+                load = ++_loadCount;
+            }
             _preformTempTask += UpdateInit;
             Task.Run(async () =>
             {
@@ -223,17 +237,31 @@ namespace UniversalTools.Models.GridMatching
                 // SelectedIndex must be a valid index into the project's buildings, and its ID
                 // must parse as an int.
                 string id = _solriVanProj.Buildings[SelectedIndex].ID;
-                EllevexApiResponse response = await manager.GetBuildingMembers(int.Parse(id));
-                if (response.Succeeded)
+                EllevexApiResponse response = null;
+                try
                 {
-                    _engPortalBuilding = JsonConvert.DeserializeObject<Building>(response.responseMessage);
+                    response = await manager.GetBuildingMembers(int.Parse(id));
+                }
+                catch (Exception ex)
+                {
+                    ErrorLogger.GetInstance(Path.GetDirectoryName(_xmlFilePath), Ellevex.Common.Models.FilePaths.GetInstance(_appDataFolder, "")).LogError(ex, "Tried to retrieve the building from the server.");
+                }
+                if (response != null && response.Succeeded)
+                {
+                    var building = JsonConvert.DeserializeObject<Building>(response.responseMessage);
+                    lock (_loadLock)
+                    {
+                        if (load != _loadCount)
+                            return;
+                        _engPortalBuilding = building;
+                        _isReadyToInit = true;
+                    }
                 }
                 else
                 {
                     System.Windows.MessageBox.Show("An error has occured recieveing data from the server. Grid Matching will now close.");
                     Environment.Exit(0);
                 }
-                _isReadyToInit = true;
             });
         }
         private async void Init()
@@ -259,9 +287,7 @@ namespace UniversalTools.Models.GridMatching
             var maxY = (float)_detailingBuilding.Columns.Max(x => x.EndPoint.Y);
             // translate the engenering building so it does not overlap with the detailing building.
             _extraBuildingTranslation = new Vector3(0, -(maxY - minY) - 20, 0);
-            // The Y and Z values are used out of order here: the Y slot takes the Z midpoint and
-            // the Z slot takes the Y midpoint.
-            _detailingBuildingCentroid = new Vector3(minX + (maxX - minX) / 2, minZ + (maxZ - minZ) / 2, minY + (maxY-minY)/2);
+            _detailingBuildingCentroid = new Vector3(minX + (maxX - minX) / 2, minY + (maxY-minY)/2, minZ + (maxZ - minZ) / 2);
             // change the engenering building units
             ChangeBuildingUnits(_engPortalBuilding);
             
@@ -323,12 +349,13 @@ namespace UniversalTools.Models.GridMatching
             // Create Enginerring Building
             CreateEnginerringBuilding(true);
             // Look at buildings centroid.
-            var pos = (_detailingBuilding.Centroid + _engPortalBuilding.Centroid) / 2;
-            // The camera is backed off 100 along Z from the midpoint of both buildings, but LookAt
-            // then targets its own new position.
+            var center = (_detailingBuilding.Centroid + _engPortalBuilding.Centroid) / 2;
+            // The camera is backed off 100 along Z from the midpoint of both buildings and looks
+            // at that midpoint.
+            var pos = center;
             pos.Z -= 100;
             _cameraNode.Position = pos;
-            _cameraNode.LookAt(pos, Vector3.UnitY, TransformSpace.World);
+            _cameraNode.LookAt(center, Vector3.UnitY, TransformSpace.World);
         }
 
         /// <summary>

@@ -233,6 +233,7 @@ namespace UniversalTools.Views.IndividualConnection
                             newConnection.HasBeenApplied = connection.MetaData.IsApplied;
                             newConnection.BuildingIndex = wrapper.BuildingIndex;
                             dc.Connections = new List<Connection>() { newConnection };
+                            dc.Count = dc.Connections.Count(x => !x.HasBeenApplied);
                             dc.PrimaryProfile = connection.MetaData.Primary.Profile;
                             var newShapes = new List<Shape>();
 

@@ -158,43 +158,51 @@ namespace UniversalTools.Views.QA
             ShowChanges = false;
             IsWorking = true;
 
-            dynamic proj = _projHandler.SolriVanProject;
-
-            Application.Current.Dispatcher.Invoke(() => ProgressTxt = "Scanning the model for changes");
-
-            // the scanner does not have a way from the api to gain access to the solrivan project
-            // save the updated project
-            proj = await _scanner.UpdateSolriVanProject(await _scanner.ScanForConnections(), proj);
-
-            // This must run before the file is opened below, so that the upload reads the project
-            // with the scan applied.
-            _projHandler.UpdateFile(proj);
-
-            RoundTripApiWrapper.Models.RoundTripResult results = null;
-
-            // update the file stream after the model has been updated above
-            using (var fs = File.OpenRead(_xmlFilePath))
+            try
             {
-                Application.Current.Dispatcher.Invoke(() => ProgressTxt = "Uploading the XML to SolriVan");
+                dynamic proj = _projHandler.SolriVanProject;
 
-                // CompareFiles runs on a worker thread to keep the panel responsive. The stream
-                // stays open until the awaited result returns, because the await is inside the
-                // using block.
-                results = await Task.Run(() => _manager.CompareFiles(fs, proj.MetaData.ProjectNumber));
+                Application.Current.Dispatcher.Invoke(() => ProgressTxt = "Scanning the model for changes");
+
+                // the scanner does not have a way from the api to gain access to the solrivan project
+                // save the updated project
+                proj = await _scanner.UpdateSolriVanProject(await _scanner.ScanForConnections(), proj);
+
+                // This must run before the file is opened below, so that the upload reads the project
+                // with the scan applied.
+                _projHandler.UpdateFile(proj);
+
+                RoundTripApiWrapper.Models.RoundTripResult results = null;
+
+                // update the file stream after the model has been updated above
+                using (var fs = File.OpenRead(_xmlFilePath))
+                {
+                    Application.Current.Dispatcher.Invoke(() => ProgressTxt = "Uploading the XML to SolriVan");
+
+                    // CompareFiles runs on a worker thread to keep the panel responsive. The stream
+                    // stays open until the awaited result returns, because the await is inside the
+                    // using block.
+                    results = await Task.Run(() => _manager.CompareFiles(fs, proj.MetaData.ProjectNumber));
+                }
+                // Differences are sorted here, before RoundTripResult is assigned, because its setter
+                // copies the Differences list into the view items.
+                if (results.Success)
+                {
+                    foreach (var building in results.Buildings)
+                        foreach(var connection in building.Connections)
+                            connection.Differences = connection.Differences.OrderByDescending(x =>
+                                x.SeverityWeight
+                            ).ToList();
+                    RoundTripResult = results;
+                }
+                else
+                {
+                    MessageBox.Show("An error has occured with round tripping.", "SolriVan Message");
+                }
             }
-            // Differences are sorted here, before RoundTripResult is assigned, because its setter
-            // copies the Differences list into the view items.
-            if (results.Success)
+            catch (Exception)
             {
-                foreach (var building in results.Buildings)
-                    foreach(var connection in building.Connections)
-                        connection.Differences = connection.Differences.OrderByDescending(x =>
-                            x.SeverityWeight
-                        ).ToList();
-                RoundTripResult = results;
-            }
-            else
-            {
+                // A failed scan, write or compare call is reported like a failed result.
                 MessageBox.Show("An error has occured with round tripping.", "SolriVan Message");
             }
 

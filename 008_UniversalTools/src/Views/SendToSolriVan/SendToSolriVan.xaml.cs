@@ -80,13 +80,27 @@ namespace UniversalTools.Views.SendToSolriVan {
                         IsWorking = true;
                         Text = "Scanning the model for changes";
                     });
-                    var proj = _projHandler.SolriVanProject;
-                    // Scanning finishes before the merge starts; the merged project replaces proj
-                    // and supplies the project number for the upload.
-                    proj = await this._scanner.UpdateSolriVanProject(await this._scanner.ScanForConnections(), proj);
-                    // Must come before the upload, which reads the file at _xmlFilePath rather
-                    // than proj.
-                    _projHandler.UpdateFile(proj);
+                    dynamic proj;
+                    try
+                    {
+                        proj = _projHandler.SolriVanProject;
+                        // Scanning finishes before the merge starts; the merged project replaces proj
+                        // and supplies the project number for the upload.
+                        proj = await this._scanner.UpdateSolriVanProject(await this._scanner.ScanForConnections(), proj);
+                        // Must come before the upload, which reads the file at _xmlFilePath rather
+                        // than proj.
+                        _projHandler.UpdateFile(proj);
+                    }
+                    catch (Exception)
+                    {
+                        MessageBox.Show("An Error has occured with submitting the XML to SolriVan.", "SolriVan Message");
+                        Application.Current.Dispatcher.Invoke((Action)delegate
+                        {
+                            IsWorking = false;
+                            Text = "";
+                        });
+                        return;
+                    }
                     int tryCount = 0;
                     // Submit file in background
                     Application.Current.Dispatcher.Invoke((Action)delegate
