@@ -1,9 +1,0 @@
-using Urho;
-using Urho.Gui;
-
-namespace UniversalTools.Models.GridMatching
-{
-    public partial class UniversalGridMatching : Application
-    {
-    }
-}
