@@ -66,21 +66,14 @@ namespace ConnectionShim
         static void CreateConnection() {
             var data = File.ReadAllText(_incommingDataPath);
             var settings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.Objects };
-            var emptyObject = new IncommingConnection() {
-                Primary = new ShapeWrapper() {
-                    ColumnSlope = new Vector3D(),
-                    Shape = new WideFlange(),
-                    StrongAxis = new Vector3D()
-                }
-            };
             var incomming = JsonConvert.DeserializeObject<IncommingConnection>(data, settings);
             var dc = DesignCriteria.GetDesignCriteria(_xmlFilePath);
             var sPlate = dc.Item1;
             dynamic sds2Model = new SchdualHandler(dc.Item2 is null? "" : dc.Item2, _baseFolderPath).ParseSched(_xmlFilePath);
             dynamic sds2Connection = null;
-            foreach (var b in sds2Model.Buildings[_buildingIndex].Connections) {
-                if (b.MetaData.ConnectionID == _connectionID) {
-                    sds2Connection = b;
+            foreach (var connection in sds2Model.Buildings[_buildingIndex].Connections) {
+                if (connection.MetaData.ConnectionID == _connectionID) {
+                    sds2Connection = connection;
                     break;
                 }
             }
@@ -147,7 +140,7 @@ namespace ConnectionShim
                 UniversalTools.Models.Utils.ErrorLogger.GetInstance($@"{Path.GetDirectoryName(_xmlFilePath)}\", FilePaths.GetInstance(_baseFolderPath)).LogError(e, "Ellevex Conneciton Creation");
                 throw e;
             }
-            var wrr = new ConnectionWrapper() {
+            var wrapper = new ConnectionWrapper() {
                 Connection = output,
                 UpdatedSecondaries = sds2Beams.Select(x => {
                     var pBeam = prelimBeams.First(y => y.id == x.id).beam;
@@ -161,7 +154,7 @@ namespace ConnectionShim
                 }).ToList()
             };
             if (PrimarySDS2 is WideFlange pwf) {
-                wrr.UpdatedPrimary = new WideFlange(PrimarySDS2.StartPoint, PrimarySDS2.EndPoint, PrimarySDS2.Width, PrimarySDS2.Depth, PrimarySDS2.Profile, PrimaryPrelim.SlopeFromConnection, PrimaryPrelim.SkewFromConnection, PrimaryPrelim.RotationFromConnection);
+                wrapper.UpdatedPrimary = new WideFlange(PrimarySDS2.StartPoint, PrimarySDS2.EndPoint, PrimarySDS2.Width, PrimarySDS2.Depth, PrimarySDS2.Profile, PrimaryPrelim.SlopeFromConnection, PrimaryPrelim.SkewFromConnection, PrimaryPrelim.RotationFromConnection);
             } else {
                 throw new Exception("Unsupported Member");
             }
@@ -171,19 +164,19 @@ namespace ConnectionShim
                     Vector3D startPoint = new Vector3D(p.Points[0].X, p.Points[0].Y, p.Points[0].Z);
                     Vector3D endPoint = new Vector3D(p.Points[1].X, p.Points[1].Y, p.Points[1].Z);
                     SDS2AngleInfo info = new SDS2AngleInfo(startPoint, endPoint, p.ShortLegDirection, p.LongLegDirection);
-                    wrr.AngleInfos.Add(new SDS2AngleInfoDataItem(info, p.ID));
+                    wrapper.AngleInfos.Add(new SDS2AngleInfoDataItem(info, p.ID));
                 }
             }
             settings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.Objects, Formatting = Formatting.Indented };
-            var result = JsonConvert.SerializeObject(wrr, settings);
+            var result = JsonConvert.SerializeObject(wrapper, settings);
             File.WriteAllText(_incommingDataPath + ".out", result);
         }
         static void UpdateMetaData() {
             var data = File.ReadAllText(_incommingDataPath);
             var settings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.Objects };
             var update = JsonConvert.DeserializeObject<MetaDataUpdateData>(data, settings);
-            var sPlate = DesignCriteria.GetDesignCriteria(_xmlFilePath);
-            new UniversalTools.Utils.MetaDataUpdater(_xmlFilePath, sPlate.Item2, _baseFolderPath).
+            var dc = DesignCriteria.GetDesignCriteria(_xmlFilePath);
+            new UniversalTools.Utils.MetaDataUpdater(_xmlFilePath, dc.Item2, _baseFolderPath).
                 UpdateMetaData(update.UpdatedPrimary, update.UpdatedSecondaries, update.IsApplied, update.ThirdPartyID, update.ConnectionID, new GridInformation() {
                     Elevation = update.Elevation,
                     GridLine1 = update.GridLine1,
@@ -192,32 +185,29 @@ namespace ConnectionShim
                 }, update.BuildingIndex);
         }
         static void FreeUpConnection() {
-            var sPlate = DesignCriteria.GetDesignCriteria(_xmlFilePath);
-            new UniversalTools.Utils.MetaDataUpdater(_xmlFilePath, sPlate.Item2, _baseFolderPath).UpdateIsApplied(false, _connectionID, _buildingIndex);
+            var dc = DesignCriteria.GetDesignCriteria(_xmlFilePath);
+            new UniversalTools.Utils.MetaDataUpdater(_xmlFilePath, dc.Item2, _baseFolderPath).UpdateIsApplied(false, _connectionID, _buildingIndex);
         }
 
-        static Shape GetFinalShape(ConceptualShape prelimShape, Shape sds2Member, int _ID, int orderID) {
+        static Shape GetFinalShape(ConceptualShape prelimShape, Shape sds2Member, int id, int orderID) {
             Shape newShape = null;
-            var newDepth = -1.0;
-            var newWidth = -1.0;
-            newDepth = sds2Member.Depth;
-            newWidth = sds2Member.Width;
+            var newDepth = sds2Member.Depth;
+            var newWidth = sds2Member.Width;
             switch (prelimShape.ShapeType) {
                 case Shapes.WF:
                     var wf = sds2Member as WideFlange;
                     var FT = wf.FlangeThickness;
                     var K1 = wf.K1Dimension;
                     var WT = wf.WebThickness;
-                    var k = wf.KDimension;
-                    k = K1 + FT;
+                    var k = K1 + FT;
                     newShape = new WideFlange(prelimShape.StartPoint, prelimShape.EndPoint, newWidth, newDepth, wf.Profile, prelimShape.SlopeFromConnection, prelimShape.SkewFromConnection, prelimShape.RotationFromConnection) {
                         FlangeThickness = FT,
                         K1Dimension = K1,
                         KDimension = k,
                         WebThickness = WT,
                         OrderId = orderID,
-                        ID = _ID,
-                        IsColumn = _ID == -1,
+                        ID = id,
+                        IsColumn = id == -1,
                         CenterLineOffsetVertical = prelimShape.VerticalOffsetFromConnection,
                         CenterLineOffsetHorizontal = prelimShape.HorizontalOffsetFromConnection,
                         StrongAxisDirection = prelimShape.StrongAxisDirection

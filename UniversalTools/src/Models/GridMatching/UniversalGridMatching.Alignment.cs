@@ -20,7 +20,7 @@ namespace UniversalTools.Models.GridMatching
         private List<ActualConnection> CheckAlignment()
         {
             // Go through each detailing intersection
-            var xx = new List<ActualConnection>();
+            var mismatched = new List<ActualConnection>();
             foreach (var connection in _actualConnections)
             {
                 // Find engineering possible intersections within 24" of structural intersection
@@ -41,7 +41,7 @@ namespace UniversalTools.Models.GridMatching
                 // An unmatched connection keeps its position and is left to the user to shift.
                 if (nearIntersections.Count == 0)
                 {
-                    xx.Add(connection);
+                    mismatched.Add(connection);
                     continue;
                 }
 
@@ -52,13 +52,13 @@ namespace UniversalTools.Models.GridMatching
                 // Starts above any candidate distance, since every candidate already lies within
                 // the search radius.
                 double closestDist = int.MaxValue;
-                foreach (var simply in nearIntersections)
+                foreach (var candidate in nearIntersections)
                 {
-                    var dist = (simply.Location - connection.Location).Length;
+                    var dist = (candidate.Location - connection.Location).Length;
                     if (dist < closestDist)
                     {
                         closestDist = dist;
-                        closest = simply;
+                        closest = candidate;
                     }
                 }
                 connection.Node.Position = closest.Location;
@@ -67,7 +67,7 @@ namespace UniversalTools.Models.GridMatching
                 connection.Beams = closest.Beams.Select(x => new ActualConnectionBeam { Member = x, HasBeenUsed = false }).ToList();
             }
 
-            return xx;
+            return mismatched;
         }
 
         private void RevertClick(ReleasedEventArgs args)

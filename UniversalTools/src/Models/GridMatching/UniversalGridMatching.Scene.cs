@@ -96,7 +96,6 @@ namespace UniversalTools.Models.GridMatching
                     // onto the direction. With the parent placed at pos1, the box spans pos1 to
                     // pos2. For example, pos1 (0,0,0) and pos2 (4,0,0) give dist 4, the child at
                     // (2,0,0) and scale (4,0.03,0.03).
-                    Urho.Vector3 scale = UtilMethods.Vector3DToVector3(dirVot * dist);
                     tempNode.Scale = new Urho.Vector3(dist, 0.03f, 0.03f);
                     tempNode.Position += UtilMethods.Vector3DToVector3(dirVot) * dist / 2;
 
@@ -266,9 +265,9 @@ namespace UniversalTools.Models.GridMatching
                     min = tempMin;
                 }
                 // True when either beam end height lies within the column's height span widened by
-                // 15.24f/100 (0.1524) on both sides. For example, column ends at 3 and 0 give an
+                // _beamToColumnTolerance on both sides. For example, column ends at 3 and 0 give an
                 // accepted range of -0.1524 to 3.1524.
-                return (check1 >= min - 15.24f / 100 && check1 <= max + 15.24f / 100) || (check2 >= min - 15.24f / 100 && check2 <= max + 15.24f / 100);
+                return (check1 >= min - _beamToColumnTolerance && check1 <= max + _beamToColumnTolerance) || (check2 >= min - _beamToColumnTolerance && check2 <= max + _beamToColumnTolerance);
             }
 
             List<GMPossibleConnection> tempIntersections = new List<GMPossibleConnection>();
@@ -289,7 +288,7 @@ namespace UniversalTools.Models.GridMatching
 
                     // The beam start is tested first. If both ends lie near the column, the else
                     // branch means only the start end yields a candidate.
-                    if ((tempPoint - tempPoint2).Length <= 15.24f / 100 && CheckHeight(column.StartPoint.Y, column.EndPoint.Y, beam.StartPoint.Y, beam.EndPoint.Y))
+                    if ((tempPoint - tempPoint2).Length <= _beamToColumnTolerance && CheckHeight(column.StartPoint.Y, column.EndPoint.Y, beam.StartPoint.Y, beam.EndPoint.Y))
                     {
                         // The candidate takes the column's X and Z and the height of the beam end
                         // that matched.
@@ -298,7 +297,7 @@ namespace UniversalTools.Models.GridMatching
                         // beam, so one column point collects several beams.
                         GMPossibleConnection tempIntersection = tempIntersections.FirstOrDefault(x =>
                         {
-                            if ((x.Location - loc).Length <= 15.24f / 100)
+                            if ((x.Location - loc).Length <= _beamToColumnTolerance)
                             {
                                 return true;
                             }
@@ -318,12 +317,12 @@ namespace UniversalTools.Models.GridMatching
                             tempIntersection.Beams.Add(beam);
                         }
                     }
-                    else if ((tempPoint - tempPoint3).Length <= 15.24f / 100 && CheckHeight(column.StartPoint.Y, column.EndPoint.Y, beam.StartPoint.Y, beam.EndPoint.Y))
+                    else if ((tempPoint - tempPoint3).Length <= _beamToColumnTolerance && CheckHeight(column.StartPoint.Y, column.EndPoint.Y, beam.StartPoint.Y, beam.EndPoint.Y))
                     {
                         var loc = new Urho.Vector3((float)column.StartPoint.X, (float)beam.EndPoint.Y, (float)column.StartPoint.Z);
                         GMPossibleConnection tempIntersection = tempIntersections.FirstOrDefault(x =>
                         {
-                            if ((x.Location - loc).Length <= 15.24f / 100)
+                            if ((x.Location - loc).Length <= _beamToColumnTolerance)
                             {
                                 return true;
                             }
@@ -435,7 +434,7 @@ namespace UniversalTools.Models.GridMatching
                     // A double-click is a second press within 500 ms that hits the same node as
                     // the previous press. _clickedTime is refreshed on any hit, but _mousePressed
                     // is refreshed only on markers.
-                    if ((DateTime.Now - _clickedTime).TotalMilliseconds <= 500)
+                    if ((DateTime.Now - _clickedTime).TotalMilliseconds <= _timeBetweenClicks)
                     {
                         if (_mousePressed == t.Value.Node)
                         {
@@ -558,7 +557,7 @@ namespace UniversalTools.Models.GridMatching
                 {
                     _cameraNode.RotateAround(_cameraRotatePos, Quaternion.FromAxisAngle(_cameraNode.Up, Input.MouseMoveX * _speed), TransformSpace.World);
                     _cameraNode.RotateAround(_cameraRotatePos, Quaternion.FromAxisAngle(_cameraNode.Right, Input.MouseMoveY * _speed), TransformSpace.World);
-                    _cameraNode.Rotate(Quaternion.FromAxisAngle(_cameraNode.Direction, -UtilMethods.RadToDegree(_cameraNode.Rotation.Z) * (float)_speed), TransformSpace.Local);
+                    _cameraNode.Rotate(Quaternion.FromAxisAngle(_cameraNode.Direction, -UtilMethods.RadToDegree(_cameraNode.Rotation.Z) * _speed), TransformSpace.Local);
                     // LookAt after the two rotations keeps the pivot centred and the camera's up
                     // aligned with world Y.
                     _cameraNode.LookAt(_cameraRotatePos, Urho.Vector3.Up, TransformSpace.World);

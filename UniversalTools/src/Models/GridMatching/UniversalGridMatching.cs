@@ -44,8 +44,8 @@ namespace UniversalTools.Models.GridMatching
         private int _loadCount;
         private readonly object _loadLock = new object();
         /// <summary>
-        /// 0.1524 m is 6 inches; a detailing member end within this distance of an engineering node
-        /// counts as the same point when hiding engineering members.
+        /// 0.1524 m is 6 inches; a beam end within this distance of a column makes an intersection,
+        /// and a detailing member end this near an engineering node hides that node.
         /// </summary>
         private const float _beamToColumnTolerance = 0.1524f;
         private const int _timeBetweenClicks = 500; // in milliseconds;
@@ -306,7 +306,7 @@ namespace UniversalTools.Models.GridMatching
             {
                 var gridLines = new List<GridLine>();
                 //2D Point of the intersection
-                var closePointInBuilding = new Ellevex.SPMath.Point2D((double)x.Location.X, (double)x.Location.Z);               
+                var closePointInBuilding = new Ellevex.SPMath.Point2D(x.Location.X, x.Location.Z);               
                 var allGridLines = _detailingBuilding.GridLines;
                 foreach (var gridline in allGridLines)
                 {
@@ -314,8 +314,8 @@ namespace UniversalTools.Models.GridMatching
                     // covers intersections far from Point1. The lines are built as Line2D(point1,
                     // point2, false, false), with the X and Z coordinates taken as the 2D plane.
                     var endPoint = gridline.Point1 + gridline.Direction * 100d;
-                    var point1 = new Point2D((double)gridline.Point1.X, (double)gridline.Point1.Z);
-                    var point2 = new Point2D((double)endPoint.X, (double)endPoint.Z);
+                    var point1 = new Point2D(gridline.Point1.X, gridline.Point1.Z);
+                    var point2 = new Point2D(endPoint.X, endPoint.Z);
                     var tempLine = new Line2D(point1, point2, false, false);
                     // 0.0762 m is 3 inches; an intersection within this distance of a grid line
                     // counts as lying on it.

@@ -178,7 +178,7 @@ namespace UniversalTools.Views.IndividualConnection
                 // exactly as many secondaries as the selection.
                 if (connection.MetaData.Primary.Profile.Trim().ToLower() == primary.Profile.Trim().ToLower() && connection.MetaData.Secondaries.Count == secondaries.Count)
                 {
-                    bool isb = true;
+                    bool allMatched = true;
                     // Each selected secondary can match only one stored secondary, keyed by its
                     // Order. Selected W10, W10, W8 against stored W10, W8, W8 fails, because the
                     // second W8 finds nothing left.
@@ -190,7 +190,7 @@ namespace UniversalTools.Views.IndividualConnection
 
                         if (s == null)
                         {
-                            isb = false;
+                            allMatched = false;
                         }
                         else
                         {
@@ -201,7 +201,7 @@ namespace UniversalTools.Views.IndividualConnection
                         }
                     }
 
-                    if (isb)
+                    if (allMatched)
                     {
                         // Connections are grouped by the ID text before the first underscore, so
                         // "C12_3" and "C12_7" form one entry "C12". An ID without an underscore is
