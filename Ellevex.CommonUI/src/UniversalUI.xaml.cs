@@ -460,7 +460,7 @@ namespace Ellevex.CommonUI
             DataTemplate dataTemplate = new DataTemplate();
             dataTemplate.DataType = p.GetType();
             // A vertical stack, since a template's Grid cannot take row definitions as children.
-            FrameworkElementFactory dataGrid = new FrameworkElementFactory(typeof(StackPanel));
+            FrameworkElementFactory itemPanel = new FrameworkElementFactory(typeof(StackPanel));
 
             int gridRows = 0;
             // With a header, the Order label sits above the input. Without one, the input is
@@ -473,7 +473,7 @@ namespace Ellevex.CommonUI
                 itemOrderLabel.SetValue(Grid.RowProperty, gridRows++);
                 itemOrderLabel.SetValue(Label.HorizontalAlignmentProperty, HorizontalAlignment.Center);
 
-                dataGrid.AppendChild(itemOrderLabel);
+                itemPanel.AppendChild(itemOrderLabel);
             }
 
             Matchable? matchable = p.GetCustomAttribute<Matchable>();
@@ -486,7 +486,7 @@ namespace Ellevex.CommonUI
                 itemComboBox.SetValue(ComboBox.WidthProperty, _txtBoxWidth);
                 itemComboBox.SetValue(ComboBox.MarginProperty, new Thickness(5));
                 itemComboBox.SetValue(IsEnabledProperty, !isReadOnly);
-                dataGrid.AppendChild(itemComboBox);
+                itemPanel.AppendChild(itemComboBox);
             }
             else
             {
@@ -496,7 +496,7 @@ namespace Ellevex.CommonUI
                 itemTextBox.SetValue(TextBox.WidthProperty, _txtBoxWidth);
                 itemTextBox.SetValue(TextBox.MarginProperty, new Thickness(5));
                 itemTextBox.SetValue(IsEnabledProperty, !isReadOnly);
-                dataGrid.AppendChild(itemTextBox);
+                itemPanel.AppendChild(itemTextBox);
             }
             
 
@@ -505,7 +505,7 @@ namespace Ellevex.CommonUI
             // the list is built.
             listView.Loaded += ListView_Loaded;
 
-            dataTemplate.VisualTree = dataGrid;
+            dataTemplate.VisualTree = itemPanel;
             listView.ItemTemplate = dataTemplate;
 
             Grid.SetRow(listView, row);

@@ -25,25 +25,25 @@ namespace SDS2ProjectSetUp
                     // value.
                     foreach (var arg in e.Args)
                     {
-                        var log = arg.Split(new[] { '?', '!' }, StringSplitOptions.RemoveEmptyEntries);
-                        switch (log[0])
+                        var pair = arg.Split(new[] { '?', '!' }, StringSplitOptions.RemoveEmptyEntries);
+                        switch (pair[0])
                         {
                             case "-modelFolder":
-                                modelFolder = log[1];
+                                modelFolder = pair[1];
                                 break;
                             case "-appDataFolder":
-                                appDataFolder = log[1];
+                                appDataFolder = pair[1];
                                 break;
                             case "-environment":
                                 // Case-insensitive. An unknown name throws into the catch below.
                                 // Without this argument, prod is used.
-                                env = (EllevexApiEnvironment)Enum.Parse(typeof(EllevexApiEnvironment), log[1], true);
+                                env = (EllevexApiEnvironment)Enum.Parse(typeof(EllevexApiEnvironment), pair[1], true);
                                 break;
                             case "-dataFolder":
-                                dataFolder = log[1];
+                                dataFolder = pair[1];
                                 break;
                             case "-componentVersion":
-                                componentVersion = log[1];
+                                componentVersion = pair[1];
                                 break;
                         }
                     }
@@ -65,9 +65,9 @@ namespace SDS2ProjectSetUp
                     this.MainWindow = win;
 
                     //Check for Updates
-                    var f = new UniversalTools.Windows.UpdateChecker(modelFolder, filePaths.AppDataFilePath, filePathHelper.XmlFilePath, env, "SDS2", componentVersion);
+                    var updateChecker = new UniversalTools.Windows.UpdateChecker(modelFolder, filePaths.AppDataFilePath, filePathHelper.XmlFilePath, env, "SDS2", componentVersion);
                     // Modal, so the update check finishes before the EULA appears.
-                    f.ShowDialog();
+                    updateChecker.ShowDialog();
 
                     //Show EULA
                     var eula = new UniversalTools.Windows.EULA(filePathHelper.XmlFilePath, appDataFolder);

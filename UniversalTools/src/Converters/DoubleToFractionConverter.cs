@@ -33,7 +33,7 @@ namespace UniversalTools.Converters
         {
             // Reverses the display form: spaces between the whole and fraction become " + " so the
             // parser reads "1 1/2" as 1 + 1/2.
-            if (value as string is String s)
+            if (value is string s)
             {
                 s = s.Trim();
                 var pattern = "[ ]+";

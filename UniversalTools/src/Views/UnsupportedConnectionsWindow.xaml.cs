@@ -117,10 +117,10 @@ namespace UniversalTools.Views
         /// </summary>
         public UnsupportedConnectionsWindow(dynamic solriVanProj)
         {
-            List<UnsupportedConnection> _uscs = new List<UnsupportedConnection>();
+            List<UnsupportedConnection> rows = new List<UnsupportedConnection>();
             foreach (var building in solriVanProj.Buildings)
                 foreach (var us in building.UnsupportedConnections)
-                    _uscs.Add(new UnsupportedConnection()
+                    rows.Add(new UnsupportedConnection()
                     {
                         Building = building.Name,
                         GridLine1 = us.Location.GridLine1,
@@ -131,15 +131,15 @@ namespace UniversalTools.Views
             // Both lists and the label flag are set before InitializeComponent, so the bindings
             // created there read the final values, and no listeners are attached when these
             // properties raise their changes.
-            UnsupportedConnections = new ObservableCollection<UnsupportedConnection>(_uscs);
+            UnsupportedConnections = new ObservableCollection<UnsupportedConnection>(rows);
 
-            _uscs = new List<UnsupportedConnection>();
+            rows = new List<UnsupportedConnection>();
             // Only connections with a non-empty MiscID are listed, and that ID fills the Reason
             // column.
             foreach (var building in solriVanProj.Buildings)
                 foreach (var connection in building.Connections)
                     if (!String.IsNullOrEmpty(connection.MetaData.MiscID))
-                        _uscs.Add(new UnsupportedConnection()
+                        rows.Add(new UnsupportedConnection()
                         {
                             Building = building.Name,
                             GridLine1 = connection.MetaData.Location.GridLine1,
@@ -147,7 +147,7 @@ namespace UniversalTools.Views
                             Elevation = connection.MetaData.Location.Elevation,
                             Reason = connection.MetaData.MiscID
                         });
-            MiscConnections = new ObservableCollection<UnsupportedConnection>(_uscs);
+            MiscConnections = new ObservableCollection<UnsupportedConnection>(rows);
 
             // This is computed only once here, so later changes to either list never update the
             // label.

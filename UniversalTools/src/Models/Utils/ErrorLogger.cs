@@ -59,15 +59,15 @@ namespace UniversalTools.Models.Utils
 
             errorLogBuilder.Append("\n--- Root Cause ---\n");
 
-            var ex2 = e;
+            var rootCause = e;
             // Walks to the innermost exception so the root cause is logged next to the top-level
             // message.
-            while (ex2.InnerException != null)
+            while (rootCause.InnerException != null)
             {
-                ex2 = ex2.InnerException;
+                rootCause = rootCause.InnerException;
             }
 
-            errorLogBuilder.Append(ex2.Message + "\n");
+            errorLogBuilder.Append(rootCause.Message + "\n");
 
             if(!string.IsNullOrEmpty(developerMessage))
             {
