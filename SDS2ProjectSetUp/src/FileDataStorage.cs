@@ -46,7 +46,7 @@ namespace SDS2ProjectSetUp
         /// Only the first call's filePath is used. Later calls return the cached instance whatever
         /// path they pass.
         /// </summary>
-        public static new FileDataStorage GetInstance(string filePath)
+        public static FileDataStorage GetInstance(string filePath)
         {
             if (_instance == null)
             {

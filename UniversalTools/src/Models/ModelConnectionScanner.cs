@@ -16,9 +16,9 @@ namespace UniversalTools.Models
             {
                 List<dynamic> allConnections = new List<dynamic>();
                 // Every building's connections are gathered into one list for lookup by ID.
-                foreach (var foundation in project.Buildings)
+                foreach (var building in project.Buildings)
                 {
-                    allConnections.AddRange(foundation.Connections);
+                    allConnections.AddRange(building.Connections);
                 }
 
                 // Holds each ID found by the scan once, whether or not the project stores a
@@ -38,25 +38,25 @@ namespace UniversalTools.Models
                         checkedSteelConnectionIDs.Add(finding.ConnectionID);
                     }
                 }
-                foreach (var foundation in project.Buildings)
+                foreach (var building in project.Buildings)
                 {
-                    foreach (var foundationCon in foundation.Connections)
+                    foreach (var connection in building.Connections)
                     {
                         // A connection whose ID the scan did not find is marked not applied. With
                         // an empty findings list, every connection ends up not applied.
-                        if (!checkedSteelConnectionIDs.Contains(foundationCon.MetaData.ConnectionID))
+                        if (!checkedSteelConnectionIDs.Contains(connection.MetaData.ConnectionID))
                         {
                             // Read IsApplied before clearing it below, so only connections that
                             // were applied get HasUserUpdates set.
-                            if (foundationCon.MetaData.IsApplied)
+                            if (connection.MetaData.IsApplied)
                             {
-                                foundationCon.MetaData.HasUserUpdates = true;
+                                connection.MetaData.HasUserUpdates = true;
                             }
-                            foundationCon.MetaData.IsApplied = false;
+                            connection.MetaData.IsApplied = false;
                         }
                         else
                         {
-                            foundationCon.MetaData.IsApplied = true;
+                            connection.MetaData.IsApplied = true;
                         }
                     }
                 }
